@@ -2,6 +2,7 @@ using BelroNia.Configs;
 using BelroNia.FishSyncServer;
 using BelroNia.Services;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
 
 namespace BelroNia.Game.Patch;
 
@@ -16,6 +17,7 @@ public static class Extensions
         @this.AddMinecraftResourcePackOptionPatcher();
         @this.AddMinecraftServersDatPatcher();
         @this.AddZipPatcher();
+        @this.AddEmbeddedResourcePatcher();
         @this.AddGamePatcher();
     }
 
@@ -66,5 +68,11 @@ public static class Extensions
         @this.AddConfigCollection<ZipPatchConfig>();
         @this.TryAddTransient<PatchVersionService>();
         @this.AddTransient<IGamePatcher, ZipPatcher>();
+    }
+
+    public static void AddEmbeddedResourcePatcher(this IServiceCollection @this)
+    {
+        @this.AddConfigCollection<EmbeddedResourceConfig>();
+        @this.AddTransient<IGamePatcher, EmbeddedResourcePatcher>();
     }
 }

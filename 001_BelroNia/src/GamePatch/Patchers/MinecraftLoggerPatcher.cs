@@ -5,6 +5,7 @@ using BelroNia.Services;
 using CmlLib.Core;
 using FishSyncClient;
 using FishSyncClient.Progress;
+using ByteProgress = FishSyncClient.Progress.ByteProgress;
 
 namespace BelroNia.Game.Patch;
 

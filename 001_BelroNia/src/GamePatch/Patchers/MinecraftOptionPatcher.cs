@@ -46,7 +46,7 @@ public class MinecraftOptionPatcher : IGamePatcher
         IOUtil.CreateParentDirectory(optionsFilePath);
         foreach (var item in config.Options)
         {
-            options.AddKeyValue(item.Key, item.Value);
+            options.AddOrUpdate(item.Key, item.Value);
         }
 
         // write options to options.txt

@@ -1,0 +1,6 @@
+namespace BelroNia.ErrorReporter.Abstractions;
+
+public interface IErrorReportProcessor
+{
+    ErrorReport Process(ErrorReport report, object error, string context);
+}

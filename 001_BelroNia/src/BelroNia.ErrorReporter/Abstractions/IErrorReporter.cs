@@ -1,0 +1,6 @@
+namespace BelroNia.ErrorReporter.Abstractions;
+
+public interface IErrorReporter
+{
+    ErrorReport? CreateErrorReport(object obj, string context);
+}

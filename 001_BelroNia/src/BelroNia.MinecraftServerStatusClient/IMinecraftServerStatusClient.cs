@@ -1,0 +1,6 @@
+namespace BelroNia.MinecraftServerStatusClients;
+
+public interface IMinecraftServerStatusClient
+{
+    Task<MinecraftServerStatus> GetServerStatus(string address);
+}

@@ -1,0 +1,6 @@
+namespace BelroNia.FishSyncServer;
+
+public interface IFishSyncServer
+{
+    ValueTask<FishSyncerData?> GetSyncerData(string id);
+}

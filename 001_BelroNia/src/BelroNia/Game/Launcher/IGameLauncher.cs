@@ -1,0 +1,6 @@
+namespace BelroNia.Game.Launcher;
+
+public interface IGameLauncher
+{
+    Task<GameProcess> CreateProcess(string instanceId);
+}

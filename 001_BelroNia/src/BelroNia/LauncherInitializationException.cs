@@ -1,0 +1,8 @@
+namespace BelroNia;
+
+public class LauncherInitializationException : Exception
+{
+    public LauncherInitializationException(string message) : base(message)
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace BelroNia.Services;
+
+public interface ILauncherPath
+{
+    string GetGameDirectory(string instanceId);
+    string GetDataDirectory();
+}

@@ -1,0 +1,5 @@
+namespace BelroNia.Services;
+
+public class NaverCafeService
+{
+}

@@ -1,0 +1,6 @@
+namespace BelroNia.UI;
+
+public interface IPage
+{
+    IWindow? Window { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace BelroNia.UserSettings;
+
+public interface IUserSettingService
+{
+    UserSetting Value { get; }
+}
