@@ -94,7 +94,7 @@ public partial class App : Application
                 return;
             }
 
-            await ErrorTraceService.Report(obj, ErrorContexts.Application, noPopup: true);
+            await ErrorTraceService.Report(obj, ErrorContexts.Application, silent: true);
         }
         catch (Exception ex)
         {
@@ -147,6 +147,7 @@ public partial class App : Application
         builder.Services.AddInstanceMetadataServices();
         builder.Services.AddGamePatchers();
         builder.Services.AddGameLaunchers();
+        builder.Services.AddAuthYouMinecraftLauncher();
 
         builder.Services.AddMinecraftSession();
         builder.Services.AddWebView2AuthenticationHandler();

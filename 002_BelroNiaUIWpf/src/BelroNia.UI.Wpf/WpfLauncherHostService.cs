@@ -49,7 +49,12 @@ internal class WpfLauncherHostService : LauncherHostService
         loadingWindow.AppVersion = _config.Value.LauncherVersion;
         loadingWindow.Show();
         _windowManager.SwitchMainWindow(loadingWindow);
-        loadingWindow.SetPage(_viewLocator.CreateLauncherPage());
+        loadingWindow.SetPage(_config.Value.StartPage switch
+        {
+            nameof(Pages.SimpleLauncherPage) => _viewLocator.CreateSimpleLauncherPage(),
+            nameof(Pages.OverlayLauncherPage) => _viewLocator.CreateOverlayLauncherPage(),
+            _ => _viewLocator.CreateLauncherPage()
+        });
         loadingWindow.ClearLoading();
 
         _updaterService.StartUpdater();
