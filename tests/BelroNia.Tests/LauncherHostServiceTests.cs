@@ -27,12 +27,12 @@ public class LauncherHostServiceTests
             launcher.Get<ILogger<LauncherHostService>>());
 
         var first = create();
-        first.StartAsync(CancellationToken.None).Wait();
+        await first.StartAsync(CancellationToken.None);
         await Assert.ThrowsAsync<LauncherInitializationException>(() => create().StartAsync(CancellationToken.None));
 
-        first.StopAsync(CancellationToken.None).Wait();
+        await first.StopAsync(CancellationToken.None);
         var third = create();
-        third.StartAsync(CancellationToken.None).Wait();
-        third.StopAsync(CancellationToken.None).Wait();
+        await third.StartAsync(CancellationToken.None);
+        await third.StopAsync(CancellationToken.None);
     }
 }
