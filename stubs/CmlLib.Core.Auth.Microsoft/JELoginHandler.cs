@@ -12,10 +12,10 @@ namespace CmlLib.Core.Auth.Microsoft
 {
     public class JELoginHandler
     {
-        public const string RelyingParty = "rp://api.minecraftservices.com/";
+        public const string RelyingParty = "rp://stand-in.minecraft/";
 
         public static readonly (string ClientId, string Scopes) DefaultMicrosoftOAuthClientInfo =
-            ("00000000402b5328", "service::user.auth.xboxlive.com::MBI_SSL");
+            ("stand-in-client-id", "stand-in-scope");
 
         // the profile (name, uuid) that owns the game; only a test's own call sets it
         public static (string Name, string UUID)? GameOwnerProfile { get; set; }

@@ -18,11 +18,11 @@ public class MinecraftPath
         BasePath = Path.GetFullPath(basePath);
     }
 
-    public string BasePath { get; }
+    internal string BasePath { get; }
 
-    public string GetVersionJsonPath(string id) => Path.Combine(BasePath, "versions", id, id + ".json");
-    public string GetVersionJarPath(string id) => Path.Combine(BasePath, "versions", id, id + ".jar");
-    public string GetLibraryPath(string path) => Path.Combine(BasePath, "libraries", path);
+    internal string GetVersionJsonPath(string id) => Path.Combine(BasePath, "versions", id, id + ".json");
+    internal string GetVersionJarPath(string id) => Path.Combine(BasePath, "versions", id, id + ".jar");
+    internal string GetLibraryPath(string path) => Path.Combine(BasePath, "libraries", path);
     public string GetLogConfigFilePath(string id) => Path.Combine(BasePath, "assets", "log_configs", id);
 }
 

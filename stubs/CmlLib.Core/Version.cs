@@ -28,7 +28,7 @@ public class MinecraftVersion
     public IReadOnlyList<string> JvmArguments { get; init; } = [];
     public MLogging? Logging { get; set; }
 
-    public static MinecraftVersion Parse(JsonElement json)
+    internal static MinecraftVersion Parse(JsonElement json)
     {
         return new MinecraftVersion
         {

@@ -13,7 +13,7 @@ public class RootedPath
         SubPath = subPath;
     }
 
-    public string Root { get; }
+    internal string Root { get; }
 
     // always '/'-separated, relative to Root
     public string SubPath { get; }
