@@ -123,7 +123,8 @@ public class FishSyncPatcherTests
         Assert.True(File.Exists(launcher.GamePath("mods/own.jar")));
         await Assert.ThrowsAsync<InvalidOperationException>(() =>
             launcher.Get<GamePatcherService>().Patch("other", ["FishSyncPatcher"], null, null, CancellationToken.None));
+        using var unconfigured = new TestLauncher(server);
         await Assert.ThrowsAsync<KeyNotFoundException>(async () =>
-            await new TestLauncher(server).Get<GamePatcherService>().GetRequiredGamePatcher("FishSyncPatcher").CheckNewVersion("main"));
+            await unconfigured.Get<GamePatcherService>().GetRequiredGamePatcher("FishSyncPatcher").CheckNewVersion("main"));
     }
 }
