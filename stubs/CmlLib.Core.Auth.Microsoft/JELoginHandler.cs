@@ -65,8 +65,9 @@ namespace CmlLib.Core.Auth.Microsoft
         public static void AddJESignout(this NestedAuthenticator @this) =>
             @this.AddAuthenticatorWithoutValidator(OAuthSteps.SignOut());
 
+        // the launcher session is built from the Java Edition session that the steps left; there is none after a sign-out
         public static async Task<MSession> ExecuteForLauncherAsync(this NestedAuthenticator @this) =>
-            (await @this.ExecuteAsync()).Session!;
+            (await @this.ExecuteAsync()).Session ?? throw new InvalidOperationException("No Java Edition session to build a launcher session from");
     }
 }
 

@@ -116,5 +116,9 @@ public class ErrorReportTests
         Assert.Contains("\"log\":\"?\"", posted[1]);
         Assert.DoesNotContain("secret chat", posted[1]);
         Assert.Equal(1, popups);
+
+        // an urgent report by type is shown
+        await trace.Report(new HttpRequestException("down"), typeof(ErrorReportTests), urgent: true);
+        Assert.Equal(2, popups);
     }
 }

@@ -1,3 +1,4 @@
+using BelroNia.Internals;
 using BelroNia.Updater;
 using FishSyncClient.Progress;
 
@@ -23,7 +24,20 @@ public class UpdaterTests
         File.WriteAllText(updater.LauncherFilePath, "old");
         File.SetUnixFileMode(updater.LauncherFilePath, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
         var progress = new List<ByteProgress>();
-        await updater.UpdateToLatestVersion(new CmlLib.Core.Installers.SyncProgress<ByteProgress>(progress.Add), CancellationToken.None);
+        var report = new CmlLib.Core.Installers.SyncProgress<ByteProgress>(progress.Add);
+
+        // an error status is no download: the running launcher stays
+        server.SetJson("/latest.json", new { version = "2.0.0", url = server.Url + "/missing.bin" });
+        await Assert.ThrowsAsync<HttpRequestException>(() => updater.UpdateToLatestVersion(report, CancellationToken.None));
+        Assert.Equal("old", File.ReadAllText(updater.LauncherFilePath));
+
+        // a download cancelled part way does not end as a completed one
+        using var cancel = new CancellationTokenSource();
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => HttpClientDownloadHelper.DownloadFileAsync(new HttpClient(),
+            new Uri(server.Url + "/launcher.bin"), -1, new MemoryStream(), new CmlLib.Core.Installers.SyncProgress<ByteProgress>(_ => cancel.Cancel()), cancel.Token));
+
+        server.SetJson("/latest.json", new { version = "2.0.0", url = server.Url + "/launcher.bin" });
+        await updater.UpdateToLatestVersion(report, CancellationToken.None);
 
         Assert.Equal(script, File.ReadAllText(updater.LauncherFilePath));
         Assert.Equal(1.0, progress[^1].GetRatio());

@@ -57,7 +57,7 @@ public class WpfUpdaterService
                     catch(Exception ex)
                     {
                         _logger.LogError(ex, "Error updating");
-                        _errorService.Report(ex, GetType(), false);
+                        _errorService.Report(ex, GetType(), true);
                     }
                 };
                 updateWindow.Closed += (d, e) =>

@@ -34,6 +34,7 @@ internal static class HttpClientDownloadHelper
             url,
             HttpCompletionOption.ResponseHeadersRead,
             cancellationToken);
+        response.EnsureSuccessStatusCode();
         var contentLength = response.Content.Headers.ContentLength ?? size;
 
         await using var download = await response.Content.ReadAsStreamAsync();
@@ -55,8 +56,7 @@ internal static class HttpClientDownloadHelper
 
         while (true)
         {
-            if (cancellationToken.IsCancellationRequested)
-                break;
+            cancellationToken.ThrowIfCancellationRequested();
 
             var bytesRead = await download.ReadAsync(copyBuffer, 0, copyBuffer.Length).ConfigureAwait(false);
             if (bytesRead == 0)

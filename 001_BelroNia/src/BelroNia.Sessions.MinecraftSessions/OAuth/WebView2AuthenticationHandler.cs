@@ -79,7 +79,7 @@ namespace BelroNia.MinecraftSessions
             authenticator.AddForceMicrosoftOAuthForJE(oauth => oauth.SignoutWithBrowser());
             authenticator.AddXboxAuthSignout();
             authenticator.AddJESignout();
-            await authenticator.ExecuteForLauncherAsync();
+            await authenticator.ExecuteAsync();
         }
 
         JELoginHandler createLoginHandler()

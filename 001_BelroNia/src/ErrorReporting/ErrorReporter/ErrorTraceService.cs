@@ -32,7 +32,7 @@ public class ErrorTraceService
 
     public ValueTask<ErrorReport> Report(object error, Type type, bool urgent = false)
     {
-        return Report(error, type.Name, urgent);
+        return Report(error, type.Name, !urgent);
     }
     
     public async ValueTask<ErrorReport> Report(object error, string context, bool silent = false)
