@@ -63,7 +63,7 @@ internal class WpfLauncherHostService : LauncherHostService
     }
     public override async Task StopAsync(CancellationToken cancellationToken)
     {
-        await Application.Current.Dispatcher.InvokeAsync(async () =>
+        await await Application.Current.Dispatcher.InvokeAsync(async () =>
         {
             await base.StopAsync(cancellationToken);
         });

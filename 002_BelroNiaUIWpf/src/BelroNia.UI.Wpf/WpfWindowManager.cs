@@ -44,7 +44,7 @@ public class WpfWindowManager : IWindowManager
 
     public void CloseAllSubWindows()
     {
-        foreach (var d in _windows)
+        foreach (var d in _windows.ToList())
         {
             if(d != _mainWindow)
             {

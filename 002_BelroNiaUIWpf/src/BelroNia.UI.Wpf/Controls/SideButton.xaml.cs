@@ -87,7 +87,7 @@ namespace BelroNia.UI.Wpf.Controls
         }
 
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register(
-            nameof(Text), typeof(string), typeof(string));
+            nameof(Text), typeof(string), typeof(SideButton));
 
         public string Text
         {
