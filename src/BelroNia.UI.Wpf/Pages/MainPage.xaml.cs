@@ -133,9 +133,9 @@ namespace BelroNia.UI.Wpf.Pages
                 if (Instance is null)
                     throw new InvalidOperationException($"{nameof(Instance)} was null");
 
-                var laucher = _launcherFactory.Create(Instance);
-                laucher.MessageProgress = new Progress<PatchEventArgs>(e => lbProgressTitle.Text = e.Message);
-                laucher.ByteProgress = new Progress<ByteProgress>(e =>
+                var launcher = _launcherFactory.Create(Instance);
+                launcher.MessageProgress = new Progress<PatchEventArgs>(e => lbProgressTitle.Text = e.Message);
+                launcher.ByteProgress = new Progress<ByteProgress>(e =>
                 {
                     pbProgress.Maximum = e.TotalBytes;
                     pbProgress.Value = e.ProgressedBytes;
@@ -143,13 +143,13 @@ namespace BelroNia.UI.Wpf.Pages
                     if (ratio == 0 || double.IsNormal(ratio))
                         lbProgressPercent.Text = e.GetRatio().ToString("p");
                 });
-                laucher.GameStarted += (_, _) => Window?.CloseWindow();
-                laucher.GameCrashed += async (_, crash) =>
+                launcher.GameStarted += (_, _) => Window?.CloseWindow();
+                launcher.GameCrashed += async (_, crash) =>
                 {
                     await _errorTraceService.Report(crash, ErrorContexts.MinecraftCrash);
                 };
 
-                await laucher.Start();
+                await launcher.Start();
 
             }
             catch (Exception ex)

@@ -41,7 +41,7 @@ namespace BelroNia.UI.Wpf.Pages
         {
             try
             {
-                CurrentSetting = (UserSetting)_userSettingService.Value;
+                CurrentSetting = _userSettingService.Value;
 
                 cbLoginMode.Items.Clear();
                 foreach (var handler in _handlers)

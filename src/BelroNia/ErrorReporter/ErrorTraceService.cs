@@ -59,7 +59,7 @@ public class ErrorTraceService
 
     private bool checkSend()
     {
-        return (_userSettingService.Value as UserSetting)?.ReportError ?? false;
+        return _userSettingService.Value.ReportError;
     }
     
     private ErrorTraceReport filterReport(ErrorTraceReport report)

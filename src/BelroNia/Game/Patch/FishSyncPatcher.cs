@@ -80,7 +80,7 @@ public class FishSyncPatcher : IGamePatcher
         if (syncerData == null)
             throw new KeyNotFoundException(instanceId);
 
-        var webfCollection = new PathOptions();
+        var pathOptions = new PathOptions();
         var localDir = _launcherPath.GetGameDirectory(instanceId);
         var progressAggregator = new ConcurrentByteProgressAggregator();
 
@@ -113,7 +113,7 @@ public class FishSyncPatcher : IGamePatcher
             syncFileCompare = compositeComparer;
         }
 
-        var syncer = new LocalSyncer(localDir, webfCollection, new ParallelSyncFilePairSyncer());
+        var syncer = new LocalSyncer(localDir, pathOptions, new ParallelSyncFilePairSyncer());
         var syncTask = syncer.CompareAndSyncFiles(syncerData.SyncFiles, syncFileCompare, options);
 
         while (!syncTask.IsCompleted)
