@@ -99,7 +99,8 @@ public class ErrorReportTests
         using var launcher = new TestLauncher(server);
         var trace = Initialize(launcher);
         var popups = 0;
-        trace.ErrorReported += (_, _) => popups++;
+        ErrorTraceReport? shown = null;
+        trace.ErrorReported += (_, report) => { popups++; shown = report; };
 
         launcher.Setting.ReportError = false;
         await trace.Report(new HttpRequestException("down", null, HttpStatusCode.BadGateway), ErrorContexts.Patch);
@@ -108,17 +109,19 @@ public class ErrorReportTests
 
         launcher.Setting.ReportError = true;
         await trace.Report(new HttpRequestException("down"), ErrorContexts.Patch, silent: true);
-        await trace.Report(new GameCrashEvent("secret chat", 1, "main"), ErrorContexts.MinecraftCrash, silent: true);
+        await trace.Report(new GameCrashEvent("secret chat", 1, "main"), ErrorContexts.MinecraftCrash);
         var posted = server.Posted("/errors").ToList();
         Assert.Equal(2, posted.Count);
         Assert.Contains("\"id\":\"HttpRequestException\"", posted[0]);
         Assert.Contains("\"appName\":\"BelroNia\"", posted[0]);
         Assert.Contains("\"log\":\"?\"", posted[1]);
         Assert.DoesNotContain("secret chat", posted[1]);
-        Assert.Equal(1, popups);
+        // the crash report is sent under the trace id that the user is shown
+        Assert.Contains($"\"traceId\":\"{shown!.TraceId}\"", posted[1]);
+        Assert.Equal(2, popups);
 
         // an urgent report by type is shown
         await trace.Report(new HttpRequestException("down"), typeof(ErrorReportTests), urgent: true);
-        Assert.Equal(2, popups);
+        Assert.Equal(3, popups);
     }
 }

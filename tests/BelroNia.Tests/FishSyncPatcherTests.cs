@@ -1,4 +1,5 @@
 using BelroNia.Game.Patch;
+using ZiggyCreatures.Caching.Fusion;
 
 namespace BelroNia.Tests;
 
@@ -61,6 +62,29 @@ public class FishSyncPatcherTests
         Assert.False(File.Exists(launcher.GamePath("mods/old.jar")));
         Assert.False(await patcher.CheckNewVersion("main"));
         Assert.NotEqual("", await launcher.Get<PatchVersionService>().GetCurrentVersion("main"));
+    }
+
+    [Fact]
+    public async Task ForcePatchKeepsTheVersionItInstalled()
+    {
+        using var server = new TestServer();
+        using var launcher = new TestLauncher(server, source(server, "fish", [server.File("mods/a.jar", "A")]));
+        var patchers = launcher.Get<GamePatcherService>();
+
+        // the server publishes a new version once the files of the old one are being installed
+        var published = false;
+        var message = new CmlLib.Core.Installers.SyncProgress<PatchEventArgs>(_ =>
+        {
+            if (published)
+                return;
+            published = true;
+            server.SetJson("/buckets/main/files", new { lastUpdated = "2026-06-01T00:00:00+00:00", files = new[] { server.File("mods/b.jar", "B") } });
+            launcher.Get<IFusionCache>().Clear();
+        });
+        await patchers.ForcePatch("main", ["FishSyncPatcher"], message, null, CancellationToken.None);
+
+        Assert.True(File.Exists(launcher.GamePath("mods/a.jar")));
+        Assert.True(await patchers.GetRequiredGamePatcher("FishSyncPatcher").CheckNewVersion("main"));
     }
 
     [Fact]

@@ -86,8 +86,8 @@ public class GamePatcherTests
     }
 
     [Theory]
-    [InlineData(true, "[\"local.zip\",\"+server.zip\"]")]
-    [InlineData(false, "[\"local.zip\"]")]
+    [InlineData(true, "[\"local, 1.zip\",\"+server.zip\"]")]
+    [InlineData(false, "[\"local, 1.zip\"]")]
     public async Task ResourcePackOptionPatcherAddsServerPacksWhenEnabled(bool useResourcePacks, string expected)
     {
         using var server = new TestServer();
@@ -98,7 +98,7 @@ public class GamePatcherTests
         });
         using var launcher = new TestLauncher(server, $$""" "FishSyncServer": [ { "Id": "main", "Host": "{{server.Url}}" } ] """);
         launcher.Setting.UseResourcePacks = useResourcePacks;
-        launcher.WriteGameFile("options.txt", "resourcePacks:[\"+server.zip\",\"local.zip\"]\n");
+        launcher.WriteGameFile("options.txt", "resourcePacks:[\"+server.zip\",\"local, 1.zip\"]\n");
 
         await launcher.Patch("MinecraftResourcePackOptionPatcher");
 

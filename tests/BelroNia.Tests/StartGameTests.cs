@@ -117,7 +117,7 @@ public class StartGameTests
         Assert.Equal("", await launcher.Get<PatchVersionService>().GetCurrentVersion("main"));
 
         var report = await trace.Report(crash, ErrorContexts.MinecraftCrash, true);
-        Assert.Equal("MinecraftCrashLog_04", report.Id);
+        Assert.Equal("MinecraftCrashLog_03", report.Id);
         Assert.StartsWith("ExitCode: 1\nInstance: main", report.ErrorLog);
         var sender = Assert.IsType<CrashLogSender>(Assert.Single(report.Solutions));
 

@@ -6,6 +6,16 @@ namespace BelroNia.Tests;
 
 public class UpdaterTests
 {
+    // a destination whose writes ask for cancellation, as a user does part way through a download
+    private sealed class CancellingStream(CancellationTokenSource cancel) : MemoryStream
+    {
+        public override ValueTask WriteAsync(ReadOnlyMemory<byte> buffer, CancellationToken cancellationToken = default)
+        {
+            cancel.Cancel();
+            return base.WriteAsync(buffer, cancellationToken);
+        }
+    }
+
     [Fact]
     public async Task LauncherUpdatesToTheLatestVersion()
     {
@@ -35,6 +45,9 @@ public class UpdaterTests
         using var cancel = new CancellationTokenSource();
         await Assert.ThrowsAnyAsync<OperationCanceledException>(() => HttpClientDownloadHelper.DownloadFileAsync(new HttpClient(),
             new Uri(server.Url + "/launcher.bin"), -1, new MemoryStream(), new CmlLib.Core.Installers.SyncProgress<ByteProgress>(_ => cancel.Cancel()), cancel.Token));
+        using var cancelCopy = new CancellationTokenSource();
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => HttpClientDownloadHelper.DownloadFileAsync(new HttpClient(),
+            new Uri(server.Url + "/launcher.bin"), -1, new CancellingStream(cancelCopy), null, cancelCopy.Token));
 
         server.SetJson("/latest.json", new { version = "2.0.0", url = server.Url + "/launcher.bin" });
         await updater.UpdateToLatestVersion(report, CancellationToken.None);

@@ -73,7 +73,9 @@ public class ErrorTraceService
                 ErrorContext = ErrorContexts.MinecraftCrash
             };
             
-            return createTraceReport(filtered);
+            var filteredTrace = createTraceReport(filtered);
+            filteredTrace.TraceId = report.TraceId;
+            return filteredTrace;
         }
 
         return report;

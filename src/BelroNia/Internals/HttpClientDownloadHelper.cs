@@ -43,7 +43,7 @@ internal static class HttpClientDownloadHelper
 
         if (progress == null)
         {
-            await download.CopyToAsync(destination);
+            await download.CopyToAsync(destination, cancellationToken);
             return;
         }
 

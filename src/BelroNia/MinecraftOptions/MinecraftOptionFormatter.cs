@@ -1,4 +1,5 @@
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace BelroNia.MinecraftOptions;
 
@@ -46,8 +47,8 @@ public static class MinecraftOptionFormatter
             throw new FormatException("value is not a valid array");
 
         if (value == "[]") return Array.Empty<string>();
-        return value.Substring(1, value.Length - 2)
-            .Split(',')
+        // a comma inside a quoted item is part of the item
+        return Regex.Split(value.Substring(1, value.Length - 2), ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)")
             .Select(item => item.Trim().Trim('\"'));
     }
 

@@ -14,7 +14,7 @@ public class MCSrvStatClient : IMinecraftServerStatusClient
 
     public async Task<MinecraftServerStatus> GetServerStatus(string address)
     {
-        var res = await _httpClientFactory.CreatePollyClient().GetAsync("https://api.mcsrvstat.us/3/" + address);
+        using var res = await _httpClientFactory.CreatePollyClient().GetAsync("https://api.mcsrvstat.us/3/" + address);
         res.EnsureSuccessStatusCode();
 
         using var stream = await res.Content.ReadAsStreamAsync();

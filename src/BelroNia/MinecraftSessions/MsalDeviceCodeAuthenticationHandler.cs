@@ -45,7 +45,7 @@ namespace BelroNia.MinecraftSessions
             AuthenticationResult msalResult;
             try
             {
-                var cts = new CancellationTokenSource();
+                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
                 msalResult = await client
                     .AcquireTokenWithDeviceCode(MsalClientHelper.XboxScopes, result =>
                     {

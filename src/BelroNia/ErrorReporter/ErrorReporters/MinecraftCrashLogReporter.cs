@@ -60,7 +60,7 @@ public class MinecraftCrashLogReporter : IErrorReporter
         {
             report = new ErrorReport
             {
-                Id = "MinecraftCrashLog_04",
+                Id = "MinecraftCrashLog_03",
                 Message = "게임 크래시 발견\n메모리 용량 부족",
                 Link = "https://launcher-docs.example/error_posts/E_C_03.html",
             };

@@ -55,8 +55,9 @@ public class FishSyncPatcher : IGamePatcher
     public async ValueTask ForcePatch(string instanceId, IProgress<PatchEventArgs>? messageEvent, IProgress<ByteProgress>? progressEvent,
         CancellationToken cancellationToken)
     {
+        var sourceVersion = await getSourceVersion(instanceId);
         await patch(instanceId, true, messageEvent, progressEvent, cancellationToken);
-        await _patchVersion.UpdateVersion(instanceId, await getSourceVersion(instanceId));
+        await _patchVersion.UpdateVersion(instanceId, sourceVersion);
     }
     
     public async ValueTask Patch(string instanceId, IProgress<PatchEventArgs>? messageEvent, IProgress<ByteProgress>? progressEvent,

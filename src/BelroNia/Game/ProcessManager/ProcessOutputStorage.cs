@@ -45,6 +45,9 @@ public class ProcessOutputStorage : IProcessInteractor
 
     public string GetLogs()
     {
-        return string.Join('\n', _list.AsEnumerable());
+        lock (_list)
+        {
+            return string.Join('\n', _list.AsEnumerable());
+        }
     }
 }
