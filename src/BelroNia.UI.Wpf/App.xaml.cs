@@ -78,9 +78,9 @@ public partial class App : Application
 
     private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
     {
-        handleApplicationException(e.ExceptionObject);
-        Log.CloseAndFlushAsync();
-        Thread.Sleep(2000);
+        // the report is waited for, off this thread, before the log closes
+        Task.Run(() => handleApplicationException(e.ExceptionObject)).Wait(2000);
+        Log.CloseAndFlush();
     }
 
     private async Task handleApplicationException(object obj)

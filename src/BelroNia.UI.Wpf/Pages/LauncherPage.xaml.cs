@@ -103,6 +103,7 @@ namespace BelroNia.UI.Wpf.Pages
             else
             {
                 ProfileImage = null;
+                tbUsername.Text = "";
             }
         }
 

@@ -171,7 +171,7 @@ namespace BelroNia.UI.Wpf.Pages
 
         private void gridNotice_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            var ani = new DoubleAnimation(0.3, 0.2, TimeSpan.FromMilliseconds(200));
+            var ani = new DoubleAnimation(0.7, 0.3, TimeSpan.FromMilliseconds(200));
             bNotice.BeginAnimation(UIElement.OpacityProperty, ani);
         }
     }

@@ -60,7 +60,7 @@ namespace BelroNia.UI.Wpf.Pages
             var defaultInstance = await _instanceService.GetFirstInstance();
             Instance = defaultInstance;
 
-            updatePatchVersion();
+            _ = updatePatchVersion();
             setLoginLoadingState();
 
             if (_sessionService.IsAuthenticated)
@@ -84,17 +84,24 @@ namespace BelroNia.UI.Wpf.Pages
 
         private async Task updatePatchVersion()
         {
-            var defaultInstance = await _instanceService.GetFirstInstance();
-            var hasNew = defaultInstance is not null && await _patcherService
-                .GetRequiredGamePatcher(defaultInstance.Patchers.First())
-                .CheckNewVersion(defaultInstance.Id);
-            if (hasNew)
+            try
             {
-                lbTitle.Text = "새로운 업데이트가 있습니다";
+                var defaultInstance = await _instanceService.GetFirstInstance();
+                var hasNew = defaultInstance is not null && await _patcherService
+                    .GetRequiredGamePatcher(defaultInstance.Patchers.First())
+                    .CheckNewVersion(defaultInstance.Id);
+                if (hasNew)
+                {
+                    lbTitle.Text = "새로운 업데이트가 있습니다";
+                }
+                else
+                {
+                    lbTitle.Text = "최신 버전입니다";
+                }
             }
-            else
+            catch (Exception ex)
             {
-                lbTitle.Text = "최신 버전입니다";
+                await _errorTraceService.Report(ex, ErrorContexts.Patch);
             }
         }
 

@@ -92,7 +92,6 @@ public partial class LauncherWindow : Window, IWindow
             tcs.SetResult();
         };
         ShowDialog(dialog);
-        dialog.StartDialog();
         await tcs.Task;
     }
 
@@ -105,7 +104,6 @@ public partial class LauncherWindow : Window, IWindow
             tcs.SetResult();
         };
         ShowDialog(dialog);
-        dialog.StartDialog();
         await tcs.Task;
         return dialog.DialogResult;
     }
