@@ -60,7 +60,7 @@ namespace BelroNia.UI.Wpf.Pages
             var defaultInstance = await _instanceService.GetFirstInstance();
             Instance = defaultInstance;
 
-            _ = updatePatchVersion();
+            updatePatchVersion();
             setLoginLoadingState();
 
             if (_sessionService.IsAuthenticated)
